@@ -18,7 +18,10 @@ namespace FileIO
     {
         public static void Parse(string fileName, List<IDrawableVisual> visuals)
         {
-         
+            TriangleMesh mesh = new TriangleMesh();
+            using (StreamReader file = new StreamReader(fileName))
+                Parse(file, mesh);
+            visuals.Add(mesh);
         }
         /// <summary>
         /// Reads v, vn and f lines into the mesh; every other line kind is skipped. The argument

@@ -95,11 +95,11 @@ namespace QuintInterfaces
                 this.engine3D.EScene.CenterX += ((e.Argument as Mesh).Center[0] - cX) / fp;
                 this.engine3D.EScene.CenterY += ((e.Argument as Mesh).Center[1] - cY) / fp;
                 this.engine3D.EScene.CenterZ += ((e.Argument as Mesh).Center[2] - cZ) / fp;
-                // The origin is divided by fp - 1 while the loop runs fp times, so it moves 25/24
-                // of its starting value; an origin of 24 ends at -1, not 0.
-                this.engine3D.EScene.Origin[0] -= oX / (fp - 1);
-                this.engine3D.EScene.Origin[1] -= oY / (fp - 1);
-                this.engine3D.EScene.Origin[2] -= oZ / (fp - 1);
+                // The origin loses 1/fp of its starting value per step, so it reaches zero after
+                // fp steps.
+                this.engine3D.EScene.Origin[0] -= oX / fp;
+                this.engine3D.EScene.Origin[1] -= oY / fp;
+                this.engine3D.EScene.Origin[2] -= oZ / fp;
                 this.engine3D.Invalidate();
                 System.Threading.Thread.Sleep(1000 / fp);
                 fpc++;
@@ -506,13 +506,12 @@ namespace QuintInterfaces
         }
 
         /// <summary>
-        /// Maps zoom to a 0–100 slider value. The setter scales by MaxZoom - 1 but the getter
-        /// divides by MaxZoom, so a read-back differs slightly from the value set; with MaxZoom 11,
-        /// setting 50 gives zoom -5 and reads back about 45.5.
+        /// Maps zoom to a 0–100 slider value. Both directions scale by MaxZoom - 1; with MaxZoom 11,
+        /// setting 50 gives zoom -5 and reads back 50.
         /// </summary>
         public float SliderZoom
         {
-            get { return Math.Abs(this.engine3D.EScene.Zoom / this.engine3D.EScene.MaxZoom * 100); }
+            get { return Math.Abs(this.engine3D.EScene.Zoom / (this.engine3D.EScene.MaxZoom - 1) * 100); }
             set
             {
                 this.engine3D.EScene.Zoom = -value / 100 * (this.engine3D.EScene.MaxZoom - 1);

@@ -83,13 +83,8 @@ namespace QuintEngine.Objects
         /// </summary>
         public void PrepareBin()
         {
-            float[] min = new float[3], max = new float[3];
-            for (int i = 0; i < Vertices.Length; i++)
-            {
-                int a = i % 3;
-                if (i < 3 || Vertices[i] < min[a]) min[a] = Vertices[i];
-                if (i < 3 || Vertices[i] > max[a]) max[a] = Vertices[i];
-            }
+            float[] min, max;
+            Bounds(new[] { this }, out min, out max);
             for (int a = 0; a < 3; a++) Center[a] = (min[a] + max[a]) / 2;
             maxX = max[0]; maxY = max[1]; maxZ = max[2];
 
@@ -99,6 +94,20 @@ namespace QuintEngine.Objects
             defSpecular = (float[])Specular.Clone();
             defTransparency = Transparency;
             defHidden = Hidden;
+        }
+
+        /// <summary>The smallest and largest coordinates of all vertices; zero without any.</summary>
+        internal static void Bounds(IEnumerable<Mesh> meshes, out float[] min, out float[] max)
+        {
+            min = new[] { float.MaxValue, float.MaxValue, float.MaxValue };
+            max = new[] { float.MinValue, float.MinValue, float.MinValue };
+            foreach (Mesh m in meshes)
+                for (int i = 0; i < m.Vertices.Length; i++)
+                {
+                    min[i % 3] = Math.Min(min[i % 3], m.Vertices[i]);
+                    max[i % 3] = Math.Max(max[i % 3], m.Vertices[i]);
+                }
+            if (min[0] > max[0]) min = max = new float[3];
         }
 
         /// <summary>Without textures, texs may be null; Texs is then empty.</summary>

@@ -1981,7 +1981,7 @@ namespace MelviDor
             }
         }
         [ComVisible(true)]
-        public void GetAppVersion([In, Out, MarshalAs(UnmanagedType.BStr)] string version )
+        public void GetAppVersion([In, Out, MarshalAs(UnmanagedType.BStr)] ref string version )
         {
             if (!cominit)
             {

@@ -270,6 +270,33 @@ namespace Quint.Tests
         }
 
         [Fact]
+        public void ListItemWritesItsMeshAndFlickersItAlone()
+        {
+            IQuintEngine linked = iengine;
+            QuintGUI.Objects.IObject item = new QuintGUI.Objects.IObject(ref linked, heart);
+            List<string> changed = new List<string>();
+            item.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            // A mesh without a settings node is listed under its own name.
+            Assert.Equal("heart", item.ID);
+            Assert.Equal("heart", item.VisibleName);
+            item.Transparency = 60;
+            Assert.Equal(0.6f, heart.Transparency, 5);
+            Assert.Equal(60, item.Transparency);
+            item.Hidden = true;
+            Assert.True(heart.Hidden);
+            Assert.Equal(new[] { "Transparency", "Hidden" }, changed);
+
+            iengine.Flicker_AddID("skull", new[] { 0f, 0f, 1f, 0f }, 0, 0);
+            heart.FAmbient = new[] { 0.5f, -1f, 1f, 1f };
+            item.Flicker();
+            Assert.Equal(new[] { heart }, engine.current);
+            Assert.Equal(new[] { 0.5f, heart.Ambient[1], 1f, 1f }, heart.ShowAmbient);
+            item.Flicker();
+            Assert.Empty(engine.current);
+        }
+
+        [Fact]
         public void SliderZoomReadsBackTheValueSet()
         {
             iengine.SliderZoom = 50;

@@ -47,7 +47,7 @@ namespace QuintEngine.Objects
 
         /// <summary>
         /// For meshes read from OBJ: builds the flat arrays from the faces, one triple per corner,
-        /// and takes the colours from the material.
+        /// takes the colours from the material, then goes on as PrepareBin.
         /// </summary>
         public void Prepare()
         {
@@ -67,7 +67,6 @@ namespace QuintEngine.Objects
                 Ambient = WithAlpha(material.Ambient);
                 Diffuse = WithAlpha(material.Diffuse);
                 Specular = WithAlpha(material.Specular);
-                ShowAmbient = Ambient;
             }
             PrepareBin();
         }

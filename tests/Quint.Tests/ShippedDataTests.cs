@@ -22,8 +22,7 @@ namespace Quint.Tests
             List<IExternNode> nodes = new List<IExternNode>();
             List<IGroupNode> groups = new List<IGroupNode>();
             bool useDefaultT = false, useTextures = false;
-            if (File.Exists(TestFiles.WorkingCopy)) File.Delete(TestFiles.WorkingCopy);
-            Assert.True(new ProjectReader(dir + "QuintSettings.xml").ReadSettings(ref nodes, ref groups, ref useDefaultT, ref useTextures));
+            Assert.True(TestFiles.ReaderFor(dir + "QuintSettings.xml").ReadSettings(ref nodes, ref groups, ref useDefaultT, ref useTextures));
             string[] ids = nodes.Select(n => n.ID).ToArray();
             Assert.NotEmpty(ids);
             Assert.True(groups.Count >= 2);

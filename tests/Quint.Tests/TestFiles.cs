@@ -27,7 +27,13 @@ namespace Quint.Tests
         {
             string file = NewDir() + "QuintSettings.xml";
             File.WriteAllText(file, settingsXml);
-            // A working copy written in the same clock tick as the new file would not be replaced.
+            return ReaderFor(file);
+        }
+
+        /// <summary>A ProjectReader whose working copy is taken fresh from the given file.</summary>
+        public static ProjectReader ReaderFor(string file)
+        {
+            // A working copy written in the same clock tick as the file would not be replaced.
             if (File.Exists(WorkingCopy)) File.Delete(WorkingCopy);
             return new ProjectReader(file);
         }

@@ -52,8 +52,8 @@ namespace QuintGUI
 
         List<LangPack> packs;
 
-        private List<IExternNode> nodelist;
-        private List<IGroupNode> groupNodes;
+        private List<IExternNode> nodelist = new List<IExternNode>();
+        private List<IGroupNode> groupNodes = new List<IGroupNode>();
 
        
         /// <summary>

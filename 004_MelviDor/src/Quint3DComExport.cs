@@ -565,8 +565,8 @@ namespace MelviDor
                 // modelload is cleared first so that model calls return 2 while the window is
                 // being torn down. cominit stays true and mw keeps its reference.
                 modelload = false;
-                mw.Dispose();
                 mw.Close();
+                mw.Dispose();
                 GC.WaitForPendingFinalizers();
                 // Memory pressure is raised by 50 MB around the forced collections and then
                 // removed by the same amount, so the net pressure is unchanged.

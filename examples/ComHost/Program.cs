@@ -26,9 +26,15 @@ namespace ComHost
             // StartApplication leaves error as it is when the licence check refuses the key.
             int error = -1;
             quint.StartApplication(args[0], args[1], ref error);
+            if (error == -1)
+            {
+                Console.Error.WriteLine("The viewer did not start: the licence check refused the key.");
+                return 1;
+            }
             if (error != 0)
             {
-                Console.Error.WriteLine("The viewer did not start (error " + error + "): the licence check refused the key.");
+                // 100: the window could not be created.
+                Console.Error.WriteLine("The viewer did not start: StartApplication reported error " + error + ".");
                 return 1;
             }
 

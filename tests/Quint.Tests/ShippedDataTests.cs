@@ -56,5 +56,18 @@ namespace Quint.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The menu headers come from these texts: each language has its own, and an unknown
+        /// language token gets the English ones.
+        /// </summary>
+        [Fact]
+        public void MenuTextsFollowTheLanguage()
+        {
+            Assert.Equal("Settings", new QuintGUI.Language.LangRes("en").GetValue("menu_settings_root"));
+            Assert.Equal("Einstellungen", new QuintGUI.Language.LangRes("de").GetValue("menu_settings_root"));
+            Assert.Equal("Instellingen", new QuintGUI.Language.LangRes("nl").GetValue("menu_settings_root"));
+            Assert.Equal("Settings", new QuintGUI.Language.LangRes("fr").GetValue("menu_settings_root"));
+        }
     }
 }

@@ -468,7 +468,8 @@ namespace QuintInterfaces
 
         public void SaveScreenshot(String path)
         {
-            this.engine3D.Screenshot().Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
+            using (System.Drawing.Bitmap shot = this.engine3D.Screenshot())
+                shot.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
         }
 
         public void SetModelLoaded(Boolean loaded)

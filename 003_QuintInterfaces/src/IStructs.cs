@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 
 namespace QuintInterfaces
 {
@@ -17,12 +18,11 @@ namespace QuintInterfaces
             if (obj is IChangedParams)
             {
                 IChangedParams gg = (IChangedParams)obj;
-                // The arrays and the string are compared with Equals, so two structs are equal
-                // only when they share the same array instances; a null ambient, specular or
-                // description throws here.
-                if (this.ambient.Equals(gg.ambient)
-                    && this.specular.Equals(gg.specular)
-                    && this.description.Equals(gg.description)
+                // The arrays are compared element by element, and a null array or description
+                // equals only another null, so two structs with the same values are equal.
+                if (StructuralComparisons.StructuralEqualityComparer.Equals(this.ambient, gg.ambient)
+                    && StructuralComparisons.StructuralEqualityComparer.Equals(this.specular, gg.specular)
+                    && string.Equals(this.description, gg.description)
                     && this.transparency.Equals(gg.transparency)
                     &&this.visible.Equals(gg.visible)) return true;
                 else return false;
@@ -32,7 +32,7 @@ namespace QuintInterfaces
 
         public override int GetHashCode()
         {
-            return this.ambient.GetHashCode();
+            return StructuralComparisons.StructuralEqualityComparer.GetHashCode(this.ambient);
         }
     }
 

@@ -45,6 +45,7 @@ namespace QuintInterfaces
                 ChangeBGColor(dlg.Color);
                 customColors = dlg.CustomColors;
             }
+            dlg.Dispose();
         }
 
         #region /// IDisposable Interface ///

@@ -127,6 +127,12 @@ namespace Quint.Tests
             iengine.SendObject("Skull", new IChangedParams { ambient = keep.ambient, specular = keep.specular, transparency = -1, visible = 1 });
             Assert.False(skull.Hidden);
             iengine.SendObject("skull", change);
+            // Parameters with the same values are equal, unset ones too.
+            IChangedParams copy = new IChangedParams { ambient = new[] { 0.1f, 0.2f, 0.3f }, specular = new[] { 0.4f, 0.5f, 0.6f }, transparency = 0.5f, visible = 0 };
+            Assert.True(change.Equals(copy));
+            Assert.Equal(change.GetHashCode(), copy.GetHashCode());
+            Assert.False(change.Equals(keep));
+            Assert.True(new IChangedParams().Equals(new IChangedParams()));
 
             iengine.SetGlobalTransparency(0.3f);
             Assert.All(engine.Objects, m => Assert.Equal(0.3f, m.Transparency));

@@ -29,6 +29,7 @@ namespace FileIO
             StreamReader sr = new StreamReader(file);
             //-+-This part of package is not supported now-+-//
             //Use ConvertMToBinary instead
+            sr.Dispose();
             throw new NotSupportedException("Not supported now");          
         }
         /// <summary>

@@ -59,19 +59,20 @@ namespace FileIO
             }
 
             // The default StreamReader encoding is UTF-8, and it also detects a byte order mark.
-            // Disposing the reader also disposes the caller's stream.
+            // Disposing the reader, also when a line throws, disposes the caller's stream too.
             StreamReader reader = new StreamReader(stream); //UTF-8 utf8WithoutBom is needed.
+            using (reader)
             while (!reader.EndOfStream)
             {
 
-                string line = reader.ReadLine();
+                string line = reader.ReadLine().Trim();
                 try
                 {
                     if (!string.IsNullOrEmpty(line))
                     {
-                        // Dispatch uses only the first character, and Material is never inspected
-                        // beyond that. Any line whose first character is not listed is skipped,
-                        // including lines with leading spaces.
+                        // Dispatch uses only the first character of the trimmed line, and Material
+                        // is never inspected beyond that. Any line whose first character is not
+                        // listed is skipped.
                         switch (line[0])
                         {
                             case '#':
@@ -179,15 +180,9 @@ namespace FileIO
                 }
 
             }
-            // The reader is only released on the normal path. An exception thrown inside the loop
-            // leaves it open.
-            reader.Dispose();
-            reader.Close();
             GC.Collect();
 
-            // The message is joined with "+" rather than formatted, so the text "{0}" stays in the
-            // log output.
-            Qlog.WriteMessage("MTL READ Memory End : {0}" + GC.GetTotalMemory(false));
+            Qlog.WriteMessage("MTL READ Memory End : " + GC.GetTotalMemory(false));
         }
 
         /// <summary>
@@ -196,7 +191,7 @@ namespace FileIO
         /// </summary>
         public static void Read(string filePath, string fileName, out int error, ref List<Material> materials, bool useTexs)
         {
-            Qlog.WriteMessage("MTL READ Memory Start : {0}" + GC.GetTotalMemory(false));
+            Qlog.WriteMessage("MTL READ Memory Start : " + GC.GetTotalMemory(false));
 
             error = 0;
             // Only the file's existence is checked. Access or sharing errors when it is opened are
@@ -208,10 +203,11 @@ namespace FileIO
             }
 
             StreamReader reader = new StreamReader(filePath + fileName); //UTF-8 utf8WithoutBom is needed.
+            using (reader)
             while (!reader.EndOfStream)
             {
 
-                string line = reader.ReadLine();
+                string line = reader.ReadLine().Trim();
                 try
                 {
                     if (!string.IsNullOrEmpty(line))
@@ -302,11 +298,9 @@ namespace FileIO
                 }
 
             }
-            reader.Dispose();
-            reader.Close();
             GC.Collect();
 
-            Qlog.WriteMessage("MTL READ Memory End : {0}" + GC.GetTotalMemory(false));
+            Qlog.WriteMessage("MTL READ Memory End : " + GC.GetTotalMemory(false));
         }
     }
 }

@@ -36,6 +36,7 @@ namespace FileIO
             string[] items;
             int vertexIndex = 0, normalIndex = 0;
             int A, B, C;
+            List<Vector> normals = new List<Vector>();
 
             // A fixed "." separator keeps parsing independent of the machine's culture, so "1.5"
             // is read the same everywhere.
@@ -67,9 +68,10 @@ namespace FileIO
                     pos[1] = Double.Parse(items[2], NumberStyles.Float, provider);
                     pos[2] = Double.Parse(items[3], NumberStyles.Float, provider);
                     normal = new Vector(pos);
-                    // Normals are matched to vertices by order of appearance, so the nth vn goes
-                    // to the nth v. A file with more vn lines than v lines throws here.
-                    mesh.Vertices[normalIndex].Normal = normal;
+                    normals.Add(normal);
+                    // The nth vn goes to the nth v; a face that names normal indices then gives
+                    // its corners the normals it names.
+                    if (normalIndex < mesh.Vertices.Count) mesh.Vertices[normalIndex].Normal = normal;
                     normalIndex++;
                 }
                 else if (items.Length > 0 && items[0] == "f")
@@ -80,8 +82,6 @@ namespace FileIO
                     {
                         //1/9/17 2/9/17 3/9/17
                         A = int.Parse(items[1].Substring(0, items[1].IndexOf('/')), provider) - 1;
-                        // Only the first three corners are read, so a face with four or more
-                        // corners loses the rest.
                         B = int.Parse(items[2].Substring(0, items[2].IndexOf('/')), provider) - 1;
                         C = int.Parse(items[3].Substring(0, items[3].IndexOf('/')), provider) - 1;
 
@@ -107,6 +107,23 @@ namespace FileIO
                     }
 
                     mesh.Add(new XnaTriangle(A, B, C));
+                    // Corners past the third make a fan around the first one, so the quad 1 2 3 4
+                    // gives the triangles 1 2 3 and 1 3 4.
+                    for (int k = 4; k < items.Length; k++)
+                    {
+                        B = C;
+                        C = int.Parse(items[k].Split('/')[0], provider) - 1;
+                        if (C < 0) C += mesh.Vertices.Count + 1;
+                        mesh.Add(new XnaTriangle(A, B, C));
+                    }
+                    // In the "v/vt/vn" and "v//vn" forms the third part picks the corner's normal.
+                    for (int k = 1; k < items.Length; k++)
+                    {
+                        string[] parts = items[k].Split('/');
+                        if (parts.Length < 3 || parts[2] == "") continue;
+                        int v = int.Parse(parts[0], provider) - 1, n = int.Parse(parts[2], provider) - 1;
+                        mesh.Vertices[v < 0 ? v + mesh.Vertices.Count + 1 : v].Normal = normals[n < 0 ? n + normals.Count + 1 : n];
+                    }
 
                 }
 
@@ -144,44 +161,43 @@ namespace FileIO
             // Only the first vertex is checked, so every vertex must have a normal whenever the
             // first one does.
             if (rMesh.Vertices[0].Normal != null) bWriteNormals = true;
-            StreamWriter fileWriter = new StreamWriter(filename);
-            fileWriter.WriteLine("ObjHeader");
-            for (int i = 0; i < rMesh.Vertices.Count; i++)
+            using (StreamWriter fileWriter = new StreamWriter(filename))
             {
-                fileWriter.WriteLine("v " + rMesh.Vertices[i][0].ToString(provider) + " " + rMesh.Vertices[i][1].ToString(provider) + " " + rMesh.Vertices[i][2].ToString(provider));
-            }
-            
-            if (bWriteNormals)
-            {
+                fileWriter.WriteLine("# ObjHeader");
                 for (int i = 0; i < rMesh.Vertices.Count; i++)
                 {
-                    fileWriter.WriteLine("vn " + rMesh.Vertices[i].Normal[0].ToString(provider) + " " + rMesh.Vertices[i].Normal[1].ToString(provider) + " " + rMesh.Vertices[i].Normal[2].ToString(provider));
+                    fileWriter.WriteLine("v " + rMesh.Vertices[i][0].ToString(provider) + " " + rMesh.Vertices[i][1].ToString(provider) + " " + rMesh.Vertices[i][2].ToString(provider));
                 }
-            }
-            if (bWriteNormals)
-            {
-                for (int i = 0; i < rMesh.Count; i++)
+            
+                if (bWriteNormals)
                 {
-                    // Stored indices are 0-based and OBJ is 1-based, so index 0 is written as 1.
-                    a = rMesh[i][0] + 1; b = rMesh[i][1] + 1;  c = rMesh[i][2] + 1;
-                    // The "a//a" form reuses the vertex index as the normal index, since exactly
-                    // one normal was written per vertex in the same order.
-                    fileWriter.WriteLine("f " + a + "//" + a + " " + b + "//" + b + " " + c + "//" + c);
+                    for (int i = 0; i < rMesh.Vertices.Count; i++)
+                    {
+                        fileWriter.WriteLine("vn " + rMesh.Vertices[i].Normal[0].ToString(provider) + " " + rMesh.Vertices[i].Normal[1].ToString(provider) + " " + rMesh.Vertices[i].Normal[2].ToString(provider));
+                    }
                 }
-                
-            }
-            else
-            {
-                for (int i = 0; i < rMesh.Count; i++)
+                if (bWriteNormals)
                 {
-                    a = rMesh[i][0] + 1; b = rMesh[i][1] + 1; c = rMesh[i][2] + 1;
-                    fileWriter.WriteLine("f " + a + " " + b + " " + c);
-                }
+                    for (int i = 0; i < rMesh.Count; i++)
+                    {
+                        // Stored indices are 0-based and OBJ is 1-based, so index 0 is written as 1.
+                        a = rMesh[i][0] + 1; b = rMesh[i][1] + 1;  c = rMesh[i][2] + 1;
+                        // The "a//a" form reuses the vertex index as the normal index, since exactly
+                        // one normal was written per vertex in the same order.
+                        fileWriter.WriteLine("f " + a + "//" + a + " " + b + "//" + b + " " + c + "//" + c);
+                    }
                 
+                }
+                else
+                {
+                    for (int i = 0; i < rMesh.Count; i++)
+                    {
+                        a = rMesh[i][0] + 1; b = rMesh[i][1] + 1; c = rMesh[i][2] + 1;
+                        fileWriter.WriteLine("f " + a + " " + b + " " + c);
+                    }
+                
+                }
             }
-            // This is the only place the file is flushed and closed; an exception in the loops
-            // leaves it open.
-            fileWriter.Close();
         }
     }
 }

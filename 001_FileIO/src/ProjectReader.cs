@@ -434,111 +434,111 @@ namespace FileIO
         }
 
         /// <summary>
-        /// Writes the file that ReadSettings reads, with groups before objects. Text is written
-        /// unescaped, so names containing '&lt;' or '&amp;' produce XML that will not load. Both
-        /// loops need descriptions[0] on every node.
+        /// Writes the file that ReadSettings reads, with groups before objects. Names and
+        /// descriptions are escaped, so '&lt;' or '&amp;' in them read back as written. Both loops
+        /// need descriptions[0] on every node; the file is closed when one is missing.
         /// </summary>
         public static void WriteXml(string path, List<IExternNode> nodeList, List<IGroupNode> groupNodes, bool UseDefaultT, bool UseTextures)
         {
-            StreamWriter sw = new StreamWriter(path);
-            sw.WriteLine(@"<QuintSystemSettings>");
-            sw.WriteLine(@"<GeneralSettings>");
-            sw.Write(@"  <UseDefaultTransparency>");
-            // bool.ToString gives "True" or "False", which Convert.ToBoolean reads back.
-            sw.Write(UseDefaultT.ToString());
-            sw.WriteLine(@"</UseDefaultTransparency>");
-            sw.Write(@"  <UseTextures>");
-            sw.Write(UseTextures.ToString());
-            sw.WriteLine(@"</UseTextures>");
-            sw.Write(@"  <Language>");
-            sw.Write(ProjectReader.langStr);
-            sw.WriteLine(@"</Language>");
-            sw.WriteLine(@"</GeneralSettings>");
-            sw.WriteLine(@"<Geometry>");
-
-            foreach (IGroupNode gn in groupNodes)
+            using (StreamWriter sw = new StreamWriter(path))
             {
-                sw.WriteLine(@"<Group>");
-                sw.Write(@"  <ID>");
-                sw.Write(gn.ID);
-                sw.WriteLine(@"</ID>");
-                sw.Write(@"  <VisibleName>");
-                sw.Write(gn.VisibleName);
-                sw.WriteLine(@"</VisibleName>");
-                sw.Write(@"  <Locked>");
-                sw.Write(gn.Collapsed);
-                sw.WriteLine(@"</Locked>");
-                sw.Write(@"  <Description>");
-                sw.Write(gn.descriptions[0]);
-                sw.WriteLine(@"</Description>");
-                sw.Write(@"  <ShowDescription>");
-                sw.Write(gn.showDescription);
-                sw.WriteLine(@"</ShowDescription>");
-                sw.WriteLine(@"</Group>");
-            }
-            foreach (IExternNode node in nodeList)
-            {
-                sw.WriteLine(@"<Object>");
-                sw.Write(@"  <ID>");
-                sw.Write(node.ID);
-                sw.WriteLine(@"</ID>");
-                sw.Write(@"  <VisibleName>");
-                sw.Write(node.VisibleName);
-                sw.WriteLine(@"</VisibleName>");
-                sw.Write(@"  <Group>");
-                sw.Write(node.GroupName);
-                sw.WriteLine(@"</Group>");
-                sw.Write(@"  <Description>");
-                sw.Write(node.descriptions[0]);
-                sw.WriteLine(@"</Description>");
-                sw.Write(@"  <ShowDescription>");
-                sw.Write(node.showDescription);
-                sw.WriteLine(@"</ShowDescription>");
-                sw.Write(@"  <Hidden>");
-                sw.Write(node.hidden);
-                sw.WriteLine(@"</Hidden>");
-                sw.Write(@"  <Transparency>");
-                sw.Write(node.transparency);
-                sw.WriteLine(@"</Transparency>");
-                sw.Write(@"  <OverridesDefaultMaterial>");
-                sw.Write(node.overrideMaterial);
-                sw.WriteLine(@"</OverridesDefaultMaterial>");
+                sw.WriteLine(@"<QuintSystemSettings>");
+                sw.WriteLine(@"<GeneralSettings>");
+                sw.Write(@"  <UseDefaultTransparency>");
+                // bool.ToString gives "True" or "False", which Convert.ToBoolean reads back.
+                sw.Write(UseDefaultT.ToString());
+                sw.WriteLine(@"</UseDefaultTransparency>");
                 sw.Write(@"  <UseTextures>");
-                sw.Write(node.useTextures);
+                sw.Write(UseTextures.ToString());
                 sw.WriteLine(@"</UseTextures>");
-                sw.WriteLine(@"  <Ambient>");
-                sw.Write(@"	<R>");
-                // The cast truncates rather than rounds. 128/255 times 255 can come back as 127,
-                // so colour values may drift down by one on each save and load cycle.
-                sw.Write((int)(node.ambient[0] * 255));
-                sw.WriteLine(@"</R>");
-                sw.Write(@"	<G>");
-                sw.Write((int)(node.ambient[1] * 255));
-                sw.WriteLine(@"</G>");
-                sw.Write(@"	<B>");
-                sw.Write((int)(node.ambient[2] * 255));
-                sw.WriteLine(@"</B>");
-                sw.WriteLine(@"  </Ambient>");
-                sw.WriteLine(@"  <Specular>");
-                sw.Write(@"	<R>");
-                sw.Write((int)(node.specular[0] * 255));
-                sw.WriteLine(@"</R>");
-                sw.Write(@"	<G>");
-                sw.Write((int)(node.specular[1] * 255));
-                sw.WriteLine(@"</G>");
-                sw.Write(@"	<B>");
-                sw.Write((int)(node.specular[2] * 255));
-                sw.WriteLine(@"</B>");
-                sw.WriteLine(@"  </Specular>");
-                sw.Write(@"  <RL>");
-                sw.Write(node.rLayer);
-                sw.WriteLine(@"</RL>");
-                sw.WriteLine(@"</Object>");
-            }
-            sw.WriteLine(@"</Geometry>");
-            sw.WriteLine(@"</QuintSystemSettings>");
+                sw.Write(@"  <Language>");
+                sw.Write(ProjectReader.langStr);
+                sw.WriteLine(@"</Language>");
+                sw.WriteLine(@"</GeneralSettings>");
+                sw.WriteLine(@"<Geometry>");
 
-            sw.Close();
+                foreach (IGroupNode gn in groupNodes)
+                {
+                    sw.WriteLine(@"<Group>");
+                    sw.Write(@"  <ID>");
+                    sw.Write(gn.ID);
+                    sw.WriteLine(@"</ID>");
+                    sw.Write(@"  <VisibleName>");
+                    sw.Write(System.Security.SecurityElement.Escape(gn.VisibleName));
+                    sw.WriteLine(@"</VisibleName>");
+                    sw.Write(@"  <Locked>");
+                    sw.Write(gn.Collapsed);
+                    sw.WriteLine(@"</Locked>");
+                    sw.Write(@"  <Description>");
+                    sw.Write(System.Security.SecurityElement.Escape(gn.descriptions[0]));
+                    sw.WriteLine(@"</Description>");
+                    sw.Write(@"  <ShowDescription>");
+                    sw.Write(gn.showDescription);
+                    sw.WriteLine(@"</ShowDescription>");
+                    sw.WriteLine(@"</Group>");
+                }
+                foreach (IExternNode node in nodeList)
+                {
+                    sw.WriteLine(@"<Object>");
+                    sw.Write(@"  <ID>");
+                    sw.Write(node.ID);
+                    sw.WriteLine(@"</ID>");
+                    sw.Write(@"  <VisibleName>");
+                    sw.Write(System.Security.SecurityElement.Escape(node.VisibleName));
+                    sw.WriteLine(@"</VisibleName>");
+                    sw.Write(@"  <Group>");
+                    sw.Write(node.GroupName);
+                    sw.WriteLine(@"</Group>");
+                    sw.Write(@"  <Description>");
+                    sw.Write(System.Security.SecurityElement.Escape(node.descriptions[0]));
+                    sw.WriteLine(@"</Description>");
+                    sw.Write(@"  <ShowDescription>");
+                    sw.Write(node.showDescription);
+                    sw.WriteLine(@"</ShowDescription>");
+                    sw.Write(@"  <Hidden>");
+                    sw.Write(node.hidden);
+                    sw.WriteLine(@"</Hidden>");
+                    sw.Write(@"  <Transparency>");
+                    sw.Write(node.transparency);
+                    sw.WriteLine(@"</Transparency>");
+                    sw.Write(@"  <OverridesDefaultMaterial>");
+                    sw.Write(node.overrideMaterial);
+                    sw.WriteLine(@"</OverridesDefaultMaterial>");
+                    sw.Write(@"  <UseTextures>");
+                    sw.Write(node.useTextures);
+                    sw.WriteLine(@"</UseTextures>");
+                    sw.WriteLine(@"  <Ambient>");
+                    sw.Write(@"	<R>");
+                    // Rounded, so a value read as 128/255 is written back as 128.
+                    sw.Write((int)Math.Round(node.ambient[0] * 255));
+                    sw.WriteLine(@"</R>");
+                    sw.Write(@"	<G>");
+                    sw.Write((int)Math.Round(node.ambient[1] * 255));
+                    sw.WriteLine(@"</G>");
+                    sw.Write(@"	<B>");
+                    sw.Write((int)Math.Round(node.ambient[2] * 255));
+                    sw.WriteLine(@"</B>");
+                    sw.WriteLine(@"  </Ambient>");
+                    sw.WriteLine(@"  <Specular>");
+                    sw.Write(@"	<R>");
+                    sw.Write((int)Math.Round(node.specular[0] * 255));
+                    sw.WriteLine(@"</R>");
+                    sw.Write(@"	<G>");
+                    sw.Write((int)Math.Round(node.specular[1] * 255));
+                    sw.WriteLine(@"</G>");
+                    sw.Write(@"	<B>");
+                    sw.Write((int)Math.Round(node.specular[2] * 255));
+                    sw.WriteLine(@"</B>");
+                    sw.WriteLine(@"  </Specular>");
+                    sw.Write(@"  <RL>");
+                    sw.Write(node.rLayer);
+                    sw.WriteLine(@"</RL>");
+                    sw.WriteLine(@"</Object>");
+                }
+                sw.WriteLine(@"</Geometry>");
+                sw.WriteLine(@"</QuintSystemSettings>");
+
+            }
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace Quint.Tests
         {
             string dir = TestFiles.NewDir();
             File.WriteAllText(dir + "m.mtl",
-                "# comment\nnewmtl bone\nKa 0.1 0.2 0.3\nKd 0.4  0.5 0.6\nKs 1 1 1\nNs 32\nNi 1.5\nd 0.75\nillum 2\nmap_Kd bone.png\nmap_d alpha.png\n" +
+                "# comment\nnewmtl bone\n\tKa 0.1 0.2 0.3\n  Kd 0.4  0.5 0.6\nKs 1 1 1\nNs 32\nNi 1.5\nd 0.75\nillum 2\n  map_Kd bone.png\nmap_d alpha.png\n" +
                 "newmtl skin\nKa 1 0 0\nillum x\n");
 
             List<Material> mats = new List<Material>();
@@ -91,6 +91,12 @@ namespace Quint.Tests
 
             MTLReader.ReadStream(dir, null, out error, ref plain, true);
             Assert.Equal(-1, error);
+
+            // Indented property lines count in a stream too.
+            List<Material> streamed = new List<Material>();
+            MTLReader.ReadStream(dir, File.OpenRead(dir + "m.mtl"), out error, ref streamed, true);
+            Assert.Equal(new[] { 0.1f, 0.2f, 0.3f }, streamed[0].Ambient);
+            Assert.Equal("bone.png", streamed[0].texture);
         }
 
         [Fact]
@@ -112,7 +118,7 @@ namespace Quint.Tests
             // Slash faces keep the vertex index only; negative indices count back from the end.
             File.WriteAllText(dir + "t.obj",
                 "o tetra\nv 0 0 0\nv 1.5 0 0\nv 0\t1 0\nv 0 0 1\n" +
-                "f 1/1/1 3/1/1 2/1/1\nf 1 2 4\nf -4 -1 -2\nf 2 3 4\n");
+                "f 1/1 3/1 2/1\nf 1 2 4\nf -4 -1 -2\nf 2 3 4\n");
 
             List<IDrawableVisual> visuals = new List<IDrawableVisual>();
             ObjParser.Parse(dir + "t.obj", visuals);
@@ -143,6 +149,17 @@ namespace Quint.Tests
                     Assert.Equal(mesh.Vertices[i][k], back.Vertices[i][k]);
                     Assert.Equal(mesh.Vertices[i].Normal[k], back.Vertices[i].Normal[k], 6);
                 }
+
+            // A quad is split into two triangles, and each corner takes the normal its face names,
+            // whatever the order and count of the vn lines.
+            File.WriteAllText(dir + "quad.obj",
+                "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 1 0 0\nvn 0 1 0\nvn 0 0 1\nvn 0 0 -1\nvn 0 0 -1\nf 1//3 2//3 3//3 4//3\n");
+            visuals.Clear();
+            ObjParser.Parse(dir + "quad.obj", visuals);
+            TriangleMesh quad = (TriangleMesh)visuals[0];
+            Assert.Equal(2, quad.Count);
+            Assert.Equal(new[] { 0, 2, 3 }, new[] { quad[1][0], quad[1][1], quad[1][2] });
+            Assert.All(quad.Vertices, v => Assert.Equal(new[] { 0.0, 0.0, 1.0 }, new[] { v.Normal[0], v.Normal[1], v.Normal[2] }));
         }
 
         [Fact]

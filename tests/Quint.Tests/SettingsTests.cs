@@ -107,6 +107,7 @@ namespace Quint.Tests
             nodes[1].descriptions.Clear();
             nodes[1].descriptions.Add("Edited");
             nodes[1].ambient = new[] { 0.2f, 0.4f, 0.6f };
+            nodes[1].VisibleName = "Brain & <Nerves>";
 
             string file = TestFiles.NewDir() + "saved.xml";
             ProjectReader.WriteXml(file, nodes, groups, true, true);

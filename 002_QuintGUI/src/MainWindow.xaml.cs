@@ -931,20 +931,21 @@ path2 = path + "\\Geometry\\";
         }
 
         /// <summary>
-        /// Synchronous binary load. Errors are shown rather than thrown, and the view is always
-        /// reset afterwards.
+        /// Synchronous binary load. Errors are shown rather than thrown, and only a model that
+        /// loaded is marked loaded and gets the view reset.
         /// </summary>
         public void LoadModelBin(string model_id)
         {
             // Model_IsLoading reports true until the load returns.
             loadingFlag = true;
+            bool loaded = false;
             try
             {
                 App.control.resort = true;
 
                 Qlog.WriteMessage("XML init started");
 
-                XMLInitBin(model_id);
+                loaded = XMLInitBin(model_id);
             }
             catch (Exception ex)
             {
@@ -953,6 +954,7 @@ path2 = path + "\\Geometry\\";
 
             }
             loadingFlag = false;
+            if (!loaded) return;
             PEngine.SetModelLoaded(true);
 
             Button_Reset_Click(this, new RoutedEventArgs());
@@ -1090,12 +1092,18 @@ path2 = path + "\\Geometry\\";
         }
 
         /// <summary>
-        /// Runs on the UI thread once DoWork ends, including after DoWork throws.
+        /// Runs on the UI thread once DoWork ends, including after DoWork throws; then the error
+        /// is shown and the model is not marked loaded.
         /// </summary>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
             loadingFlag = false;
+            if (e.Error != null)
+            {
+                System.Windows.MessageBox.Show("Error in async xml init found\n" + e.Error.InnerException + "\n" + e.Error.ToString() + "\n\n");
+                return;
+            }
             PEngine.SetModelLoaded(true);
 
             Button_Reset_Click(this, new RoutedEventArgs());
@@ -1210,9 +1218,13 @@ path2 = path + "\\Geometry\\";
 
             workerML.ReportProgress(10);
 
-            App.Control.Objects.Clear();
+            // The engine draws from this list on the UI thread, so it is swapped there.
+            this.Dispatcher.Invoke(DispatcherPriority.Normal, (MethodInvoker)delegate
+            {
+                App.Control.Objects.Clear();
 
-            App.Control.Objects.AddRange(mlist.ToArray());
+                App.Control.Objects.AddRange(mlist.ToArray());
+            });
 
 
 
@@ -1437,9 +1449,13 @@ path2 = path + "\\Geometry\\";
 
             workerML.ReportProgress(10);
 
-            App.Control.Objects.Clear();
+            // The engine draws from this list on the UI thread, so it is swapped there.
+            this.Dispatcher.Invoke(DispatcherPriority.Normal, (MethodInvoker)delegate
+            {
+                App.Control.Objects.Clear();
 
-            App.Control.Objects.AddRange(mlist.ToArray());
+                App.Control.Objects.AddRange(mlist.ToArray());
+            });
 
 
 
@@ -1745,8 +1761,8 @@ path2 = path + "\\Geometry\\";
                 int id = 0;
 
                 // A window whose X lies inside the primary bounds uses screen 0; any other X uses
-                // AllScreens[1], which assumes a second screen exists.
-                if (X >= Screen.PrimaryScreen.Bounds.X && X < Screen.PrimaryScreen.Bounds.Width) id = 0; else id = 1;
+                // AllScreens[1], or screen 0 when it is the only one.
+                if (X >= Screen.PrimaryScreen.Bounds.X && X < Screen.PrimaryScreen.Bounds.Width) id = 0; else id = Screen.AllScreens.Length > 1 ? 1 : 0;
 
                 Screen ChoosenScreen = Screen.AllScreens[id];
 
@@ -2610,7 +2626,7 @@ path2 = path + "\\Geometry\\";
 
                 int id = 0;
 
-                if (X >= Screen.PrimaryScreen.Bounds.X && X < Screen.PrimaryScreen.Bounds.Width) id = 0; else id = 1;
+                if (X >= Screen.PrimaryScreen.Bounds.X && X < Screen.PrimaryScreen.Bounds.Width) id = 0; else id = Screen.AllScreens.Length > 1 ? 1 : 0;
 
                 Screen ChoosenScreen = Screen.AllScreens[id];
 

@@ -1563,6 +1563,9 @@ path2 = path + "\\Geometry\\";
                     menu_language.Items.Add(mi);
                 }
 
+                // The start-up language is applied to the new list, as SetModel does after a
+                // synchronous load.
+                ApplyLanguage(QuintGUI.Language.Translate.CurrentLanguage);
             });
 
 

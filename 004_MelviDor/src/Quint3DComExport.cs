@@ -31,9 +31,9 @@ namespace MelviDor
         {
             try
             {
-                // Only the first call creates the window. Later calls leave error untouched while
-                // mw is set.
-                if (mw == null)
+                // A call creates the window when there is none or the last one has closed. Later
+                // calls leave error untouched while it is open.
+                if (mw == null || _isClosed)
                 {
                     mw = new QuintGUI.MainWindow();
                     // _isClosed follows the window's Closed event so that Window_IsClosed can
@@ -41,6 +41,7 @@ namespace MelviDor
                     mw.Closed += mw_Closed;
                     _isClosed = false;
                     cominit = true;
+                    modelload = false;
                     error = 0;
                 }
             }
@@ -51,7 +52,8 @@ namespace MelviDor
         }
 
         /// <summary>
-        /// This sets only the flag, so mw and cominit keep their values after the window closes.
+        /// This sets only the flag, so mw and cominit keep their values after the window closes;
+        /// the next start creates a new window.
         /// </summary>
         void mw_Closed(object sender, EventArgs e)
         {
@@ -65,15 +67,16 @@ namespace MelviDor
         {
             try
             {
-                if (mw == null)
+                if (mw == null || _isClosed)
                 {
-                    // The language is kept so that SetModel and SetModelAsync can reapply it after
-                    // each model load.
+                    // The language is kept so that SetModel can reapply it after each model load;
+                    // after SetModelAsync the window applies the same token itself.
                     _lang = lang;
                     mw = new QuintGUI.MainWindow(lang);
                     mw.Closed += mw_Closed;
                     _isClosed = false;
                     cominit = true;
+                    modelload = false;
 
                     error = 0;
                 }
@@ -438,6 +441,7 @@ namespace MelviDor
             try
             {
                 mw.PEngine.StepTherapy(Convert.ToBoolean(UpdatePresentation));
+                error = 0;
             }
             catch
             {
@@ -455,11 +459,10 @@ namespace MelviDor
             }
             try
             {
-            // Any loaded model is freed before loading the new one. The loading check comes after
-            // the free, so a model still loading makes the call return 3 with the old model
-            // already gone.
-            if (modelload) mw.FreeMM();
+            // Any loaded model is freed before loading the new one. The loading check comes before
+            // the free, so a model still loading makes the call return 3 and keeps it.
             if (mw.Model_IsLoading) {error = 3; return;}
+            if (modelload) mw.FreeMM();
             mw.LoadModelBin(model_ID);
             modelload = true;
             error = 0;
@@ -479,13 +482,14 @@ namespace MelviDor
             }
             try
             {
+            if (mw.Model_IsLoading) {error = 3; return;}
             if (modelload) mw.FreeMMAsync();
             mw.LoadModelAsyncBin(model_ID);
             modelload = true;
             error = 0;
             // modelload is set as soon as the asynchronous load has been started, not when it
-            // finishes. Later calls rely on Model_IsLoading to return 3 until loading is done.
-            ObjectList_ChangeLanguage(_lang, ref error);
+            // finishes. Later calls rely on Model_IsLoading to return 3 until loading is done; the
+            // window applies the start-up language itself once the load is done.
             }
             catch {error = 100;}
         }
@@ -1044,6 +1048,7 @@ namespace MelviDor
                 mw.loadedActionsInts.Enqueue(0);
                 mw.loadedActionsInts.Enqueue(0);
                 mw.loadedActionsInts.Enqueue(0);
+                error = 0;
                 return;
             }
             catch
@@ -1124,6 +1129,7 @@ namespace MelviDor
             try
             {
                 mw.RightPanel_Lock();
+                error = 0;
                 return;
             }
             catch
@@ -1208,6 +1214,7 @@ namespace MelviDor
                 mw.loadedActionsInts.Enqueue(height);
                 Action<int, int, int, int> act = mw.Window_SetValues;
                 mw.loadedActions.Enqueue(act);
+                error = 0;
             }
             catch
             {
@@ -1246,10 +1253,10 @@ namespace MelviDor
                     int sel = 0;
                     // A window is treated as being on the primary monitor when its X lies between
                     // the primary screen's left edge and its width. Any other X selects
-                    // AllScreens[1], so this path expects a second screen to exist.
+                    // AllScreens[1], or the primary screen when it is the only one.
                     if (X >= System.Windows.Forms.Screen.PrimaryScreen.Bounds.X && X < System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width)
                         sel = 0;
-                    else sel = 1;
+                    else sel = System.Windows.Forms.Screen.AllScreens.Length > 1 ? 1 : 0;
 
                     // The window docks to the left and top of the chosen screen's working area and
                     // fills its full height. The width is passed as -2.
@@ -1272,7 +1279,7 @@ namespace MelviDor
                 int rsel = 0;
                 if (rX >= System.Windows.Forms.Screen.PrimaryScreen.Bounds.X && rX < System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width)
                     rsel = 0;
-                else rsel = 1;
+                else rsel = System.Windows.Forms.Screen.AllScreens.Length > 1 ? 1 : 0;
 
 
                 // The ints are queued in the order X, Y, width, height to match the
@@ -1283,6 +1290,7 @@ namespace MelviDor
                 mw.loadedActionsInts.Enqueue((int)System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Height);
                 Action<int, int, int, int> act = mw.Window_SetValues;
                 mw.loadedActions.Enqueue(act);
+                error = 0;
                 return;
             }
             catch
@@ -1318,7 +1326,7 @@ namespace MelviDor
                 int sel = 0;
                 if (X >= System.Windows.Forms.Screen.PrimaryScreen.Bounds.X && X < System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width)
                     sel = 0;
-                else sel = 1;
+                else sel = System.Windows.Forms.Screen.AllScreens.Length > 1 ? 1 : 0;
 
 
                 System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.AllScreens[sel];
@@ -1347,7 +1355,8 @@ namespace MelviDor
                 //Im Primären Monitor
                 if (uX >= System.Windows.Forms.Screen.PrimaryScreen.Bounds.X && uX < System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width)
                     sel = 0;
-                else sel = 1;
+                else sel = System.Windows.Forms.Screen.AllScreens.Length > 1 ? 1 : 0;
+                screen = System.Windows.Forms.Screen.AllScreens[sel];
 
 
                 mw.loadedActionsInts.Enqueue(-111);
@@ -1356,6 +1365,7 @@ namespace MelviDor
                 mw.loadedActionsInts.Enqueue((int)screen.WorkingArea.Height);
                 Action<int, int, int, int> act = mw.Window_SetValues;
                 mw.loadedActions.Enqueue(act);
+                error = 0;
                 return;
             }
             catch
@@ -1374,6 +1384,7 @@ namespace MelviDor
             {
                 // Any nonzero value turns auto-docking on.
                 mw.autoDockRight = (value == 0 ? false : true);
+                error = 0;
             }
             catch (Exception)
             {
@@ -1425,6 +1436,7 @@ namespace MelviDor
                 // still returns normally.
                 UIElement item = ((FrameworkElement)mw).FindName(iname) as UIElement;
                 if (item != null) item.Visibility = (visible == 0 ? Visibility.Collapsed : Visibility.Visible);
+                error = 0;
             }
             catch
             {
@@ -2012,6 +2024,7 @@ namespace MelviDor
                 // The enum arguments are cast to int and passed on unchanged. A failure here
                 // reports 999 instead of 100.
                 mw.PEngine.SetRenderBlendValuesB((int)fctA, (int)fctB);
+                error = 0;
             }
             catch
             {
@@ -2031,6 +2044,7 @@ namespace MelviDor
             try
             {
                 mw.PEngine.SetRenderBlendValuesM((int)fctA, (int)fctB);
+                error = 0;
             }
             catch
             {
@@ -2050,6 +2064,7 @@ namespace MelviDor
             try
             {
                 mw.PEngine.SetRenderBlendValuesB(fctA, fctB);
+                error = 0;
             }
             catch
             {
@@ -2069,6 +2084,7 @@ namespace MelviDor
             try
             {
                 mw.PEngine.SetRenderBlendValuesM(fctA, fctB);
+                error = 0;
             }
             catch
             {

@@ -17,9 +17,9 @@ namespace FileIO
     {
         #region Variables
         /// <summary>
-        /// This object contains default objects for reading mtl file.
+        /// The split separator for mtl lines: a single space.
         /// </summary>
-        private static char[] emptyc = new char[] { ' ' };
+        private static char[] spaceSeparator = new char[] { ' ' };
 
         /// <summary>
         /// This object contains default culture information.
@@ -37,7 +37,7 @@ namespace FileIO
         {
             // Splitting on spaces only, with empty entries removed, lets repeated spaces pass. A
             // tab between values is not treated as a separator.
-            string[] lines = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries);
             return new float[3] { Convert.ToSingle(lines[1], CI), Convert.ToSingle(lines[2], CI), Convert.ToSingle(lines[3], CI) };
         }
 
@@ -90,20 +90,20 @@ namespace FileIO
                                 break;
                             case 'N':
                                 if (line[1] == 's')
-                                    materials[materials.Count - 1].Shininess = float.Parse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                    materials[materials.Count - 1].Shininess = float.Parse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 else if (line[1] == 'i')
-                                    materials[materials.Count - 1].Ior = float.Parse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                    materials[materials.Count - 1].Ior = float.Parse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 break;
                             case 'd':
                                 // The "d" line is taken as the alpha value as written; no
                                 // inversion or clamping is applied.
-                                materials[materials.Count - 1].Alpha = Convert.ToSingle(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                materials[materials.Count - 1].Alpha = Convert.ToSingle(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 break;
                             case 'b':
                             case 'm':
                                 // If the keyword has no value after it, texName is null and the
                                 // texture field keeps its earlier value.
-                                string texName = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries).Length > 1 ? line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1] : null;
+                                string texName = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries).Length > 1 ? line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1] : null;
 
                                 // The order of these checks matters because they use Contains.
                                 // "map_Kd" must be tested before "map_d", which is also a
@@ -148,14 +148,14 @@ namespace FileIO
                                 // and the second token becomes its name. A name that contains
                                 // spaces is cut at the first space.
                                 materials.Add(new Material());
-                                materials[materials.Count - 1].NAME = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1];
+                                materials[materials.Count - 1].NAME = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                 materials[materials.Count - 1].folderTexPath = filePath;
                                 break;
                             case 'i':
                                 int a;
                                 // TryParse leaves Illumination unchanged when the value is not an
                                 // integer, whereas bad float values throw.
-                                if (int.TryParse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], out a))
+                                if (int.TryParse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], out a))
                                     materials[materials.Count - 1].Illumination = a;
                                 break;
                             case 'c':
@@ -226,16 +226,16 @@ namespace FileIO
                                 break;
                             case 'N':
                                 if (line[1] == 's')
-                                    materials[materials.Count - 1].Shininess = float.Parse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                    materials[materials.Count - 1].Shininess = float.Parse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 else if (line[1] == 'i')
-                                    materials[materials.Count - 1].Ior = float.Parse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                    materials[materials.Count - 1].Ior = float.Parse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 break;
                             case 'd':
-                                materials[materials.Count - 1].Alpha = Convert.ToSingle(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], CI);
+                                materials[materials.Count - 1].Alpha = Convert.ToSingle(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], CI);
                                 break;
                             case 'b':
                             case 'm':
-                                string texName = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries).Length > 1 ? line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1] : null;
+                                string texName = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries).Length > 1 ? line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1] : null;
 
                                 if (line.ToLower(CI).Contains("map_kd"))
                                 {
@@ -271,12 +271,12 @@ namespace FileIO
                                 break;
                             case 'n':
                                 materials.Add(new Material());
-                                materials[materials.Count - 1].NAME = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1];
+                                materials[materials.Count - 1].NAME = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                 materials[materials.Count - 1].folderTexPath = filePath;
                                 break;
                             case 'i':
                                 int a;
-                                if (int.TryParse(line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1], out a))
+                                if (int.TryParse(line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1], out a))
                                     materials[materials.Count - 1].Illumination = a;
                                 break;
                             case 'c':

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Runtime;
-using XnaTriangle = QuintEngine.Objects.Triangle;
-using XnaFace = QuintEngine.Objects.Face;
-using XnaMaterial = QuintEngine.Objects.Material;
-using XnaMesh = QuintEngine.Objects.Mesh;
 using QuintEngine.Objects;
 
 namespace FileIO
@@ -106,7 +102,7 @@ namespace FileIO
 
                     }
 
-                    mesh.Add(new XnaTriangle(A, B, C));
+                    mesh.Add(new Triangle(A, B, C));
                     // Corners past the third make a fan around the first one, so the quad 1 2 3 4
                     // gives the triangles 1 2 3 and 1 3 4.
                     for (int k = 4; k < items.Length; k++)
@@ -114,7 +110,7 @@ namespace FileIO
                         B = C;
                         C = int.Parse(items[k].Split('/')[0], provider) - 1;
                         if (C < 0) C += mesh.Vertices.Count + 1;
-                        mesh.Add(new XnaTriangle(A, B, C));
+                        mesh.Add(new Triangle(A, B, C));
                     }
                     // In the "v/vt/vn" and "v//vn" forms the third part picks the corner's normal.
                     for (int k = 1; k < items.Length; k++)
@@ -142,9 +138,6 @@ namespace FileIO
 
             // Runs after Finish so the arrays are built from the completed mesh.
             mesh.SetArrays();
-            // This assigns the local parameter only; the caller sees the changes because the same
-            // object was filled in place.
-            aMesh = mesh;
         }
         /// <summary>
         /// Writes vertices, then normals, then 1-based faces. Throws if the mesh has no vertices,

@@ -17,7 +17,7 @@ namespace FileIO
         /// The split separator; empty entries are removed wherever it is used, so repeated spaces
         /// do nothing.
         /// </summary>
-        static char[] emptyc = { ' ' };
+        static char[] spaceSeparator = { ' ' };
         /// <summary>
         /// The CI. Culture used for parsing numbers
         /// </summary>
@@ -32,19 +32,17 @@ namespace FileIO
         /// </summary>
         static Vector3 LineToV3(string line)
         {
-            string[] readStr = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries);
+            string[] readStr = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries);
             Vector3 output = new Vector3(Convert.ToSingle(readStr[1], CI),
                                          Convert.ToSingle(readStr[2], CI),
                                          Convert.ToSingle(readStr[3], CI));
-            readStr = null;
             return output;
         }
         static Vector2 LineToV2(string line)
         {
-            string[] readStr = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries);
+            string[] readStr = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries);
             Vector2 output = new Vector2(Convert.ToSingle(readStr[1], CI),
                                          Convert.ToSingle(readStr[2], CI));
-            readStr = null;
             return output;
         }
         /// <summary>
@@ -70,7 +68,7 @@ namespace FileIO
             Face output = new Face();
             bool flag = true;
             
-            string[] readStr = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries);
+            string[] readStr = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries);
             List<string[]> strings = new List<string[]>();
             for (int i = 1; i < readStr.Length; i++)
                 strings.Add(readStr[i].Split('/'));
@@ -91,7 +89,6 @@ namespace FileIO
                 output.normals.Add(m_normals[Convert.ToInt32(strs[2], CI) - 1]);
             }
 
-            readStr = null;
             return output;
         }
         /// <summary>
@@ -121,14 +118,14 @@ namespace FileIO
         /// <param name='materials'>
         /// Materials.
         /// </param>
-        int ReadResource(ref List<Mesh> meshes, bool useTextures, string path, List<Vector3> m_vertices, List<Vector2> m_texCoords, List<Vector3> m_normals, List<Material> materials, bool ma)
+        int ReadResource(ref List<Mesh> meshes, bool useTextures, string path, List<Vector3> m_vertices, List<Vector2> m_texCoords, List<Vector3> m_normals, List<Material> materials, bool male)
         {
             Stream f = null;
-            var myass = System.Reflection.Assembly.GetExecutingAssembly();
-            if (ma)
-               f = myass.GetManifestResourceStream("FileIO.a1.rsc");
+            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            if (male)
+               f = assembly.GetManifestResourceStream("FileIO.a1.rsc");
             else
-               f = myass.GetManifestResourceStream("FileIO.a4.rsc");
+               f = assembly.GetManifestResourceStream("FileIO.a4.rsc");
             StreamReader sr = new StreamReader(f);
             while (!sr.EndOfStream)
             {
@@ -166,14 +163,14 @@ namespace FileIO
                                 // no material matches, Find returns null.
                                 try
                                 {
-                                    string mtName = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1];
+                                    string mtName = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                     meshes[meshes.Count - 1].material = materials.Find(delegate(Material m) { return m.NAME == mtName; });
                                 }
                                 catch { }
                                 break;
                             case 'm':               // mtllib line
                                 int count;
-                                string mtllibName = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1];
+                                string mtllibName = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                 Stream ns;
                                 if (mtllibName.Contains("female"))
                                      ns = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FileIO.a3.rsc");
@@ -192,7 +189,7 @@ namespace FileIO
                                 break;
                             case 'g':
                                 meshes.Add(new Mesh());
-                                meshes[meshes.Count - 1].g = line.Split(emptyc, StringSplitOptions.RemoveEmptyEntries)[1];
+                                meshes[meshes.Count - 1].g = line.Split(spaceSeparator, StringSplitOptions.RemoveEmptyEntries)[1];
                                 break;
                             default:
                                 // Inside a switch inside a loop, continue moves to the next line;
@@ -217,14 +214,13 @@ namespace FileIO
 
             
             sr.Close(); f.Close();
-            sr = null; f = null;
             
             GC.Collect(); 
 
             return 0;
         }
         /// <summary>
-        /// Read the specified path, fileName, meshes, useTextures and RS.
+        /// Read the specified path, fileName, meshes, useTextures and fromResources.
         /// </summary>
         /// <param name='path'>
         /// Path.
@@ -238,10 +234,10 @@ namespace FileIO
         /// <param name='useTextures'>
         /// Use textures.
         /// </param>
-        /// <param name='RS'>
-        /// If set to <c>true</c> r s.
+        /// <param name='fromResources'>
+        /// If set to <c>true</c>, the model is read from the embedded resources and no file is checked.
         /// </param>
-        public int Read(string path, string fileName, ref List<Mesh> meshes, bool useTextures, bool RS)
+        public int Read(string path, string fileName, ref List<Mesh> meshes, bool useTextures, bool fromResources)
         {
             List<Vector3> m_vertices = new List<Vector3>();
             List<Vector2> m_texCoords = new List<Vector2>();
@@ -256,7 +252,7 @@ namespace FileIO
                 Qlog.Close();
                 throw new ArgumentNullException("fileName");
             }
-            if (!RS)
+            if (!fromResources)
             {
                 if (!File.Exists(path + fileName))
                 {
@@ -265,11 +261,11 @@ namespace FileIO
                     throw new ArgumentException("Objects file not found at" + path + fileName, "fileName");
                 }
             }
-            bool ma = false;
+            bool male = false;
             // The choice between resources depends only on whether fileName contains the letter
             // "f".
-            if (!fileName.Contains("f")) ma = true;
-                ReadResource(ref meshes, useTextures, path, m_vertices, m_texCoords, m_normals, materials, ma);
+            if (!fileName.Contains("f")) male = true;
+                ReadResource(ref meshes, useTextures, path, m_vertices, m_texCoords, m_normals, materials, male);
 
             // The shared vertex, normal and texture lists are disposed after reading, so faces
             // must not rely on these Vector objects staying usable afterwards.

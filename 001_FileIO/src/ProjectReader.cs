@@ -37,11 +37,11 @@ namespace FileIO
             bool needcopy = false;
 
             DateTime xmlmodified = System.IO.File.GetLastWriteTime(_xmlFileLocation);
-            DateTime regEditmodified = System.IO.File.GetLastWriteTime(path);
+            DateTime sourceModified = System.IO.File.GetLastWriteTime(path);
 
             // The working copy is replaced whenever the source file is newer. A missing working
             // copy reads as an early timestamp, so any existing source counts as newer.
-            needcopy = regEditmodified > xmlmodified;
+            needcopy = sourceModified > xmlmodified;
 
             // The copy runs when the working file is absent or out of date, so a stale working
             // copy never survives a newer source.
@@ -369,19 +369,19 @@ namespace FileIO
                                         int.TryParse(cnodeC.InnerText, out int AR);
                                         if (AR < 0) AR = 0;
                                         if (AR > 255) AR = 255;
-                                        newnode.ambient[0] = (float)AR / 255f;
+                                        newnode.ambient[0] = AR / 255f;
                                         break;
                                     case "G":
                                         int.TryParse(cnodeC.InnerText, out int AG);
                                         if (AG < 0) AG = 0;
                                         if (AG > 255) AG = 255;
-                                        newnode.ambient[1] = (float)AG / 255f;
+                                        newnode.ambient[1] = AG / 255f;
                                         break;
                                     case "B":
                                         int.TryParse(cnodeC.InnerText, out int AB);
                                         if (AB < 0) AB = 0;
                                         if (AB > 255) AB = 255;
-                                        newnode.ambient[2] = (float)AB / 255f;
+                                        newnode.ambient[2] = AB / 255f;
                                         break;
                                 }
                             }
@@ -395,19 +395,19 @@ namespace FileIO
                                         int.TryParse(cnodeC.InnerText, out int AR);
                                         if (AR < 0) AR = 0;
                                         if (AR > 255) AR = 255;
-                                        newnode.specular[0] = (float)AR / 255f;
+                                        newnode.specular[0] = AR / 255f;
                                         break;
                                     case "G":
                                         int.TryParse(cnodeC.InnerText, out int AG);
                                         if (AG < 0) AG = 0;
                                         if (AG > 255) AG = 255;
-                                        newnode.specular[1] = (float)AG / 255f;
+                                        newnode.specular[1] = AG / 255f;
                                         break;
                                     case "B":
                                         int.TryParse(cnodeC.InnerText, out int AB);
                                         if (AB < 0) AB = 0;
                                         if (AB > 255) AB = 255;
-                                        newnode.specular[2] = (float)AB / 255f;
+                                        newnode.specular[2] = AB / 255f;
                                         break;
                                 }
                             }

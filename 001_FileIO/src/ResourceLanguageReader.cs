@@ -117,11 +117,11 @@ namespace FileIO
 
                 // As in the settings reader, a missing section falls back to child 0 of the root.
                 // The resources element is matched by the spelling "Ressources".
-                int geo = 0;
+                int resources = 0;
                 int language = 0;
 
                 //find the right part
-                // geometry node
+                // resources node
                 for (int i = 0; i < pack.doc.DocumentElement.ChildNodes.Count; i++)
                 {
                     node = pack.doc.DocumentElement.ChildNodes[i];
@@ -132,7 +132,7 @@ namespace FileIO
                             language = i;
                             break;
                         case "Ressources":
-                            geo = i;
+                            resources = i;
                             break;
                         default:
                             break;
@@ -157,7 +157,7 @@ namespace FileIO
                     }
                 }
 
-                node = pack.doc.DocumentElement.ChildNodes[geo];
+                node = pack.doc.DocumentElement.ChildNodes[resources];
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
                     XmlNode cnode = node.ChildNodes[i];

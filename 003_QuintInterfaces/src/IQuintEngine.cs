@@ -23,10 +23,11 @@ namespace QuintInterfaces
         int currTimerState = 0; // 0-stopped, 1-started
 
         /// <summary>
-        /// The centring animation runs fp steps, so 25 steps at a 1000/25 = 40 ms sleep take about
-        /// one second; fpc counts the steps done and is reset only when the worker completes.
+        /// The centring animation runs `frames` steps, so 25 steps at a 1000/25 = 40 ms sleep take
+        /// about one second; framesDone counts the steps done and is reset only when the worker
+        /// completes.
         /// </summary>
-        int fpc = 0, fp = 25; //frames done
+        int framesDone = 0, frames = 25; //frames done
         /// <summary>
         /// Snapshot of the scene centre and origin taken when a centring starts; the animation
         /// steps are computed from these, not from the live values.
@@ -78,8 +79,8 @@ namespace QuintInterfaces
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Resetting the counter here, not in DoWork, lets the next RunWorkerAsync start a
-            // fresh run of fp steps.
-            this.fpc = 0;
+            // fresh run of `frames` steps.
+            this.framesDone = 0;
         }
 
         /// <summary> AnimatorWorker </summary>
@@ -87,22 +88,22 @@ namespace QuintInterfaces
         {
             // Runs on the worker thread, so the scene values are changed and Invalidate is called
             // from outside the UI thread.
-            while (this.fpc < this.fp)
+            while (this.framesDone < this.frames)
             {
-                // Each step moves the centre by 1/fp of the distance captured at start; after 25
-                // steps, a centre at 0 heading to a mesh centre at 50 has moved 2 per step and
+                // Each step moves the centre by 1/frames of the distance captured at start; after
+                // 25 steps, a centre at 0 heading to a mesh centre at 50 has moved 2 per step and
                 // reaches 50.
-                this.engine3D.EScene.CenterX += ((e.Argument as Mesh).Center[0] - cX) / fp;
-                this.engine3D.EScene.CenterY += ((e.Argument as Mesh).Center[1] - cY) / fp;
-                this.engine3D.EScene.CenterZ += ((e.Argument as Mesh).Center[2] - cZ) / fp;
-                // The origin loses 1/fp of its starting value per step, so it reaches zero after
-                // fp steps.
-                this.engine3D.EScene.Origin[0] -= oX / fp;
-                this.engine3D.EScene.Origin[1] -= oY / fp;
-                this.engine3D.EScene.Origin[2] -= oZ / fp;
+                this.engine3D.EScene.CenterX += ((e.Argument as Mesh).Center[0] - cX) / frames;
+                this.engine3D.EScene.CenterY += ((e.Argument as Mesh).Center[1] - cY) / frames;
+                this.engine3D.EScene.CenterZ += ((e.Argument as Mesh).Center[2] - cZ) / frames;
+                // The origin loses 1/frames of its starting value per step, so it reaches zero
+                // after `frames` steps.
+                this.engine3D.EScene.Origin[0] -= oX / frames;
+                this.engine3D.EScene.Origin[1] -= oY / frames;
+                this.engine3D.EScene.Origin[2] -= oZ / frames;
                 this.engine3D.Invalidate();
-                System.Threading.Thread.Sleep(1000 / fp);
-                fpc++;
+                System.Threading.Thread.Sleep(1000 / frames);
+                framesDone++;
             }
         }
         #region ///////////SET PATIENT INFO///////////////////////////////////////////////////////////////////////////////

@@ -17,14 +17,14 @@ namespace QuintInterfaces
         {
             if (obj is IChangedParams)
             {
-                IChangedParams gg = (IChangedParams)obj;
+                IChangedParams other = (IChangedParams)obj;
                 // The arrays are compared element by element, and a null array or description
                 // equals only another null, so two structs with the same values are equal.
-                if (StructuralComparisons.StructuralEqualityComparer.Equals(this.ambient, gg.ambient)
-                    && StructuralComparisons.StructuralEqualityComparer.Equals(this.specular, gg.specular)
-                    && string.Equals(this.description, gg.description)
-                    && this.transparency.Equals(gg.transparency)
-                    &&this.visible.Equals(gg.visible)) return true;
+                if (StructuralComparisons.StructuralEqualityComparer.Equals(this.ambient, other.ambient)
+                    && StructuralComparisons.StructuralEqualityComparer.Equals(this.specular, other.specular)
+                    && string.Equals(this.description, other.description)
+                    && this.transparency.Equals(other.transparency)
+                    &&this.visible.Equals(other.visible)) return true;
                 else return false;
             }
             else return false;

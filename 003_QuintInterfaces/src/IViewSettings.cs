@@ -29,8 +29,7 @@ namespace QuintInterfaces
         {
             // The WinForms colour is converted to the engine's own colour type before it is
             // applied as the background.
-            ColorOGL colorE = new ColorOGL(color);
-            this.engine3D.ESettings.BackColor = colorE;
+            this.engine3D.ESettings.BackColor = new ColorOGL(color);
         }
 
         public void OpenColorPickDialog()

@@ -549,8 +549,7 @@ namespace MelviDor
             }
             try
             {
-                string temp = mw.Model_GetCurrent;
-                model = temp;
+                model = mw.Model_GetCurrent;
                 error = 0;
             }
             catch { error = 100; }
@@ -1189,14 +1188,8 @@ namespace MelviDor
                     // working-area height of the primary screen.
                     if (width == -1) width = 400;
 
-                    if (height == -1) height = (int)System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
+                    if (height == -1) height = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
 
-                    double awidth = width - mw.Window_WFH_Width();
-
-                    int nx, ny, nw, nh;
-                    mw.Window_GetValues(out nx, out ny, out nw, out nh);
-                    Int32 acWidth = (Int32)(nw + awidth);
-                    if (width == -2) acWidth = -2;
                     // A width of -2 is passed through unchanged and is never replaced by a
                     // default.
                     mw.Window_SetValues(X, Y, width == -2 ? -2 : width, height);
@@ -1207,7 +1200,7 @@ namespace MelviDor
                 // is queued. The four ints are pushed in parameter order (X, Y, width, height) so
                 // they line up with the single Window_SetValues action queued next.
                 if (width == -1) width = 400;
-                if (height == -1) height = (int)System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
+                if (height == -1) height = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height;
                 mw.loadedActionsInts.Enqueue(X);
                 mw.loadedActionsInts.Enqueue(Y);
                 mw.loadedActionsInts.Enqueue(width);
@@ -1260,9 +1253,9 @@ namespace MelviDor
 
                     // The window docks to the left and top of the chosen screen's working area and
                     // fills its full height. The width is passed as -2.
-                    mw.Window_SetValues((int)System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Left,
-                        (int)System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Top, -2,
-                        (int)System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Height);
+                    mw.Window_SetValues(System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Left,
+                        System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Top, -2,
+                        System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Height);
 
                     error = 0;
                     return;
@@ -1284,10 +1277,10 @@ namespace MelviDor
 
                 // The ints are queued in the order X, Y, width, height to match the
                 // Window_SetValues action enqueued just after them.
-                mw.loadedActionsInts.Enqueue((int)System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Left);
-                mw.loadedActionsInts.Enqueue((int)System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Top);
-                mw.loadedActionsInts.Enqueue((int)-2);
-                mw.loadedActionsInts.Enqueue((int)System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Height);
+                mw.loadedActionsInts.Enqueue(System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Left);
+                mw.loadedActionsInts.Enqueue(System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Top);
+                mw.loadedActionsInts.Enqueue(-2);
+                mw.loadedActionsInts.Enqueue(System.Windows.Forms.Screen.AllScreens[rsel].WorkingArea.Height);
                 Action<int, int, int, int> act = mw.Window_SetValues;
                 mw.loadedActions.Enqueue(act);
                 error = 0;
@@ -1341,9 +1334,9 @@ namespace MelviDor
                     // working area with Left 0 and Width 1920 and a window 400 wide gives X =
                     // 1520.
                     mw.Window_SetValues((int)((screen.WorkingArea.Width + screen.WorkingArea.Left) - Width),//X
-                        (int)screen.WorkingArea.Top,                                                       //Top
+                        screen.WorkingArea.Top,                                                       //Top
                         -2,//width
-                        (int)System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Height);          //Height
+                        System.Windows.Forms.Screen.AllScreens[sel].WorkingArea.Height);          //Height
                     error = 0;
                     return;
                 }
@@ -1360,9 +1353,9 @@ namespace MelviDor
 
 
                 mw.loadedActionsInts.Enqueue(-111);
-                mw.loadedActionsInts.Enqueue((int)screen.WorkingArea.Top);
-                mw.loadedActionsInts.Enqueue((int)-2);
-                mw.loadedActionsInts.Enqueue((int)screen.WorkingArea.Height);
+                mw.loadedActionsInts.Enqueue(screen.WorkingArea.Top);
+                mw.loadedActionsInts.Enqueue(-2);
+                mw.loadedActionsInts.Enqueue(screen.WorkingArea.Height);
                 Action<int, int, int, int> act = mw.Window_SetValues;
                 mw.loadedActions.Enqueue(act);
                 error = 0;
@@ -1434,7 +1427,7 @@ namespace MelviDor
             {
                 // The item is looked up by its XAML name. An unknown name is ignored and the call
                 // still returns normally.
-                UIElement item = ((FrameworkElement)mw).FindName(iname) as UIElement;
+                UIElement item = mw.FindName(iname) as UIElement;
                 if (item != null) item.Visibility = (visible == 0 ? Visibility.Collapsed : Visibility.Visible);
                 error = 0;
             }
@@ -1675,8 +1668,8 @@ namespace MelviDor
             {
                 // Only 0 and 1 are applied. Any other value leaves Topmost unchanged and still
                 // reports 0.
-                if (value == 1) ((Window)this.mw).Topmost = true;
-                if (value == 0) ((Window)this.mw).Topmost = false;
+                if (value == 1) this.mw.Topmost = true;
+                if (value == 0) this.mw.Topmost = false;
                 error = 0;
             }
             catch
@@ -2002,8 +1995,7 @@ namespace MelviDor
 
             try
             {
-                System.Version temp = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                version = temp.ToString();
+                version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
             catch
             {

@@ -27,7 +27,7 @@ namespace MelviDor
             byte* ptr = (byte*)buffer;
             for (int i = 0; i < array.Length; i++)
             {
-                Marshal.StructureToPtr((T)array[i], (IntPtr)ptr, true);
+                Marshal.StructureToPtr(array[i], (IntPtr)ptr, true);
                 ptr += Marshal.SizeOf(typeof(T));
             }
 
@@ -40,7 +40,7 @@ namespace MelviDor
             byte* ptr = (byte*)Marshal.AllocHGlobal(allocatedMemSize).ToPointer();
             for (int i = 0; i < allocatedMemSize; i++)
                 ptr[i] = 0;
-            return (void*)ptr;
+            return ptr;
         }
 
         public static void Free(IntPtr pointerToUnmanagedMemory)

@@ -305,7 +305,6 @@ namespace QuintGUI
 
             foreach (QuintEngine.Objects.Mesh m in rMeshes)
             {
-                MethodInvoker method = null;
                 IObject obj = new IObject(ref IEngine, m);
 
                 selectedNodeObj = null;
@@ -383,7 +382,7 @@ namespace QuintGUI
                     // Invoke is synchronous, so the object is in the collection before the next
                     // mesh is processed. When this is called on the UI thread, the delegate runs
                     // directly.
-                    this.Dispatcher.Invoke(DispatcherPriority.Normal, method = delegate()
+                    this.Dispatcher.Invoke(DispatcherPriority.Normal, (MethodInvoker)delegate()
                     {
                         this.AddObjectToResource(obj);
                     }
@@ -443,8 +442,7 @@ namespace QuintGUI
             bool ProjectReadResult = PR.ReadSettings(ref nodelist, ref groupNodes, ref App.UseDefaultTransparency,ref UseTextures);
 
             string LongFileName = "";
-string path2 = "";
-path2 = path + "\\Geometry\\";
+string path2 = path + "\\Geometry\\";
 
 
     // Only "female" and "male" are accepted; any other id clears current_model and returns before
@@ -631,8 +629,7 @@ path2 = path + "\\Geometry\\";
             bool ProjectReadResult = PR.ReadSettings(ref nodelist, ref groupNodes, ref App.UseDefaultTransparency, ref UseTextures);
 
             string LongFileName = "";
-            string path2 = "";
-            path2 = path + "\\Geometry\\";
+            string path2 = path + "\\Geometry\\";
 
 
             switch (model_id)
@@ -1155,8 +1152,7 @@ path2 = path + "\\Geometry\\";
 
             );
             string LongFileName = "";
-string path2 = "";
-path2 = path + "\\Geometry\\";
+string path2 = path + "\\Geometry\\";
 
 
     switch (model_id)
@@ -1246,11 +1242,7 @@ path2 = path + "\\Geometry\\";
             if (ProjectReadResult)
             {
 
-                Dispatcher invoker = this.Dispatcher;
-
-                MethodInvoker method = null;
-
-                invoker.Invoke(DispatcherPriority.Normal, method=delegate
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, (MethodInvoker)delegate
                 {
 
                     // ApplyListAsync runs on the UI thread here, so its inner Invoke calls execute
@@ -1392,8 +1384,7 @@ path2 = path + "\\Geometry\\";
 
             );
             string LongFileName = "";
-            string path2 = "";
-            path2 = path + "\\Geometry\\";
+            string path2 = path + "\\Geometry\\";
 
 
             switch (model_id)
@@ -1476,11 +1467,7 @@ path2 = path + "\\Geometry\\";
             if (ProjectReadResult)
             {
 
-                Dispatcher invoker = this.Dispatcher;
-
-                MethodInvoker method = null;
-
-                invoker.Invoke(DispatcherPriority.Normal, method = delegate
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, (MethodInvoker)delegate
                 {
 
                     ApplyListAsync(App.Control.Objects, nodelist, FoundGroupNodes);
@@ -2640,9 +2627,9 @@ path2 = path + "\\Geometry\\";
                     // When the working area starts right of the screen bounds, the full bounds
                     // width is used; otherwise the working area width is used.
                     if (Screen.AllScreens[0].WorkingArea.X > Screen.AllScreens[0].Bounds.X)
-                        newWidth = ((double)Screen.AllScreens[id].Bounds.Width - (double)Left - this.Width - CtrlButtonsPanel.ActualWidth);
+                        newWidth = ((double)Screen.AllScreens[id].Bounds.Width - Left - this.Width - CtrlButtonsPanel.ActualWidth);
                     else
-                        newWidth = ((double)Screen.AllScreens[id].WorkingArea.Width - (double)Left - this.Width - CtrlButtonsPanel.ActualWidth);
+                        newWidth = ((double)Screen.AllScreens[id].WorkingArea.Width - Left - this.Width - CtrlButtonsPanel.ActualWidth);
                         
                     
                 }
@@ -2651,9 +2638,9 @@ path2 = path + "\\Geometry\\";
                 // one coordinate space spanning both screens.
                 if (id == 1)
                     if (Screen.AllScreens[1].WorkingArea.X > Screen.AllScreens[1].Bounds.X)
-                        newWidth = ((double)Screen.AllScreens[0].Bounds.Width + ChoosenScreen.Bounds.Width - (double)Left - this.Width - CtrlButtonsPanel.ActualWidth);
+                        newWidth = ((double)Screen.AllScreens[0].Bounds.Width + ChoosenScreen.Bounds.Width - Left - this.Width - CtrlButtonsPanel.ActualWidth);
                     else
-                        newWidth = ((double)Screen.AllScreens[0].Bounds.Width + ChoosenScreen.WorkingArea.Width - (double)Left - this.Width - CtrlButtonsPanel.ActualWidth);
+                        newWidth = ((double)Screen.AllScreens[0].Bounds.Width + ChoosenScreen.WorkingArea.Width - Left - this.Width - CtrlButtonsPanel.ActualWidth);
 
                 
 
